@@ -355,7 +355,7 @@ namespace VelreLor.Resources.Strings {
         
         public static string firmwareDownloadErrorMessage {
             get {
-                return _resourceManager.GetString("MacLfirmwareDownloadErrorMessageabel", global::System.Globalization.CultureInfo.CurrentUICulture) ?? "[firmwareDownloadErrorMessage]";
+                return _resourceManager.GetString("firmwareDownloadErrorMessage", global::System.Globalization.CultureInfo.CurrentUICulture) ?? "[firmwareDownloadErrorMessage]";
             }
         }
         

@@ -1,0 +1,41 @@
+using System.Globalization;
+using VelreLor.Standin;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace VelreLor.Tests;
+
+/// <summary>Starts the app through the stand-in platform and drives it on its UI thread.</summary>
+static class Ui
+{
+    public static async Task<Window> Start(string? appData = null)
+    {
+        while (StandinPlatform.Alerts.TryDequeue(out _)) { }
+        StandinPlatform.AnswerNo = false;
+        return await StandinPlatform.StartAsync(appData ?? Directory.CreateTempSubdirectory("velrelor").FullName);
+    }
+
+    public static Task<T> Run<T>(Func<T> work) => StandinPlatform.Ui.InvokeAsync(work);
+
+    public static Task Run(Action work) => StandinPlatform.Ui.InvokeAsync(() => { work(); return 0; });
+
+    public static Page Shown(Window window) => ((NavigationPage)window.Page!).CurrentPage;
+
+    public static T Find<T>(Window window, string name) where T : Element => Shown(window).FindByName<T>(name);
+
+    /// <summary>Waits, up to the given seconds, until the condition holds on the UI thread.</summary>
+    public static async Task Until(Func<bool> condition, int seconds = 20)
+    {
+        var end = DateTime.UtcNow.AddSeconds(seconds);
+        while (!await Run(condition))
+        {
+            Assert.True(DateTime.UtcNow < end, "timed out");
+            await Task.Delay(50);
+        }
+    }
+
+    public static Task Alerted(string message) => Until(() => StandinPlatform.Alerts.Any(a => a.Message == message));
+
+    /// <summary>Reads Lang's texts in the given language on the calling thread.</summary>
+    public static void Culture(string code) => CultureInfo.CurrentUICulture = new CultureInfo(code);
+}
