@@ -36,6 +36,21 @@ static class Ui
 
     public static Task Alerted(string message) => Until(() => StandinPlatform.Alerts.Any(a => a.Message == message));
 
+    /// <summary>Picks the language on MainPage and confirms it.</summary>
+    public static Task Confirm(Window window, string code) => Run(() =>
+    {
+        var list = Find<CollectionView>(window, "LanguageCollectionView");
+        list.SelectedItem = ((LanguagePickerViewModel)list.BindingContext).Languages.Single(l => l.LanguageCode == code);
+        Find<Button>(window, "ConfirmButton").SendClicked();
+    });
+
+    /// <summary>Tells LegalPage's WebView that its document was read to the end.</summary>
+    public static Task ScrolledToEnd(Window window) => Run(() =>
+        ((IWebViewController)Find<WebView>(window, "LegalWebView")).SendNavigating(
+            new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "scrolled:end")));
+
+    public static string Html(Window window) => (Find<WebView>(window, "LegalWebView").Source as HtmlWebViewSource)?.Html ?? "";
+
     /// <summary>Reads Lang's texts in the given language on the calling thread.</summary>
     public static void Culture(string code) => CultureInfo.CurrentUICulture = new CultureInfo(code);
 }
