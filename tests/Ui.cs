@@ -49,6 +49,19 @@ static class Ui
         ((IWebViewController)Find<WebView>(window, "LegalWebView")).SendNavigating(
             new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "scrolled:end")));
 
+    /// <summary>From MainPage through both legal documents to RegistrationPage.</summary>
+    public static async Task ToRegistration(Window window)
+    {
+        await Confirm(window, "en");
+        foreach (var button in new[] { "AcceptPrivacyButton", "AcceptEULAButton" })
+        {
+            await Until(() => Find<Button>(window, button).IsVisible && Html(window).Contains("scrolled:end"));
+            await ScrolledToEnd(window);
+            await Run(() => Find<Button>(window, button).SendClicked());
+        }
+        await Until(() => Shown(window) is Views.RegistrationPage);
+    }
+
     public static string Html(Window window) => (Find<WebView>(window, "LegalWebView").Source as HtmlWebViewSource)?.Html ?? "";
 
     /// <summary>Reads Lang's texts in the given language on the calling thread.</summary>

@@ -33,7 +33,6 @@ namespace VelreLor.Standin
         {
             process.Kill();
             process.WaitForExit();
-            process.Dispose();
         }
 
         /// <summary>The stand-in's certificate for the app's hosts, made once and trusted by this user.</summary>
