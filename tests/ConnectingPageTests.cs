@@ -1,5 +1,4 @@
 using System.Text.Json;
-using System.Text.RegularExpressions;
 using VelreLor.Standin;
 using VelreLor.Views;
 
@@ -25,21 +24,16 @@ public class ConnectingPageTests : IDisposable
     {
         var window = await Ui.Start();
         await Ui.ToRegistration(window);
-        await Type(window, "NameOrCompany", "Anna");
-        await Type(window, "EmailAddress", email);
-        await Click(window, "SendActivationCode");
+        await Ui.Send(window, email);
         await Ui.Until(() => Ui.Find<Entry>(window, "CodeEntry").IsVisible);
-        var mail = File.ReadAllText(Path.Combine(server.Outbox, email + ".txt"));
-        await Type(window, "CodeEntry", Regex.Match(mail, @"\b\d{6}\b").Value);
-        await Click(window, "VerifyCodeButton");
+        await Ui.Type(window, "CodeEntry", Ui.MailedCode(server, email));
+        await Ui.Click(window, "VerifyCodeButton");
         await Ui.Until(() => Ui.Shown(window) is ConnectingPage);
         StandinPlatform.Alerts.Clear();
         return window;
     }
 
-    private static Task Click(Window window, string button) => Ui.Run(() => Ui.Find<Button>(window, button).SendClicked());
 
-    private static Task Type(Window window, string entry, string text) => Ui.Run(() => { Ui.Find<Entry>(window, entry).Text = text; });
 
     private static Task<string> Text(Window window, string label) => Ui.Run(() => Ui.Find<Label>(window, label).Text);
 
@@ -49,8 +43,8 @@ public class ConnectingPageTests : IDisposable
 
     private static async Task Check(Window window, string port)
     {
-        await Type(window, "PortNameEntry", port);
-        await Click(window, "CheckConnectionButton");
+        await Ui.Type(window, "PortNameEntry", port);
+        await Ui.Click(window, "CheckConnectionButton");
         await Ui.Until(() => !Ui.Find<ActivityIndicator>(window, "SpinnerCheck").IsVisible && Ui.Find<Label>(window, "ChipInfoLabel").Text == Lang.ChipInfoCheckLabel);
     }
 
@@ -66,8 +60,8 @@ public class ConnectingPageTests : IDisposable
         var window = await Connecting();
         foreach (var port in new[] { "", "COM5 & del" })
         {
-            await Type(window, "PortNameEntry", port);
-            await Click(window, "CheckConnectionButton");
+            await Ui.Type(window, "PortNameEntry", port);
+            await Ui.Click(window, "CheckConnectionButton");
             await Ui.Alerted(Lang.enterComPortPrompt);
             StandinPlatform.Alerts.Clear();
         }
@@ -92,12 +86,12 @@ public class ConnectingPageTests : IDisposable
         File.WriteAllBytes(DeviceFlash, flash);
         var window = await Connecting();
         await Ui.Run(() => { Ui.Find<Button>(window, "DownloadButton").IsEnabled = true; });
-        await Click(window, "DownloadButton");
+        await Ui.Click(window, "DownloadButton");
         await Ui.Alerted(Lang.enterComPortPrompt);
         Assert.False(Directory.Exists(Firmware));
 
         await Check(window, "COM5");
-        await Click(window, "DownloadButton");
+        await Ui.Click(window, "DownloadButton");
         await Ui.Until(() => StandinPlatform.Alerts.Any(a => a.Title == Lang.Success));
         var backup = Assert.Single(Directory.GetFiles(Firmware));
         Assert.Matches(@"^240AC4123456_\d{8}_\d{6}\.bin$", Path.GetFileName(backup));
@@ -107,7 +101,7 @@ public class ConnectingPageTests : IDisposable
 
         File.WriteAllBytes(DeviceFlash, new byte[flash.Length]);
         await Ui.Run(() => { Ui.Find<Picker>(window, "FirmwarePicker").SelectedIndex = 0; });
-        await Click(window, "UploadButton");
+        await Ui.Click(window, "UploadButton");
         await Ui.Until(() => Ui.Find<Label>(window, "UploadSuccess").Text == Lang.Success);
         Assert.Equal(flash, File.ReadAllBytes(DeviceFlash));
         var report = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadLines(Path.Combine(server.StateDirectory, "uploads.jsonl")).Single());
@@ -130,11 +124,11 @@ public class ConnectingPageTests : IDisposable
         Assert.Equal(0, await Ui.Run(() => Ui.Find<Picker>(window, "FirmwarePicker").SelectedIndex));
 
         Write("new.bin", new byte[] { 5 });
-        await Click(window, "RefreshFirmwareList");
+        await Ui.Click(window, "RefreshFirmwareList");
         Assert.Equal(3, (await Files(window)).Count);
 
         await Check(window, "COM5");
-        await Click(window, "UploadButton");
+        await Ui.Click(window, "UploadButton");
         await Ui.Until(() => Ui.Find<Label>(window, "UploadSuccess").Text == Lang.Success);
         var flash = File.ReadAllBytes(DeviceFlash);
         Assert.Equal(new byte[] { 3, 3, 0xFF }, flash[0x1000..0x1003]);
@@ -151,19 +145,19 @@ public class ConnectingPageTests : IDisposable
         var window = await Connecting();
         var picker = await Ui.Run(() => Ui.Find<Picker>(window, "FirmwarePicker"));
         await Ui.Run(() => { picker.SelectedIndex = picker.Items.IndexOf("GrillEye_1.bin"); });
-        await Click(window, "DeleteFirmwareButton");
+        await Ui.Click(window, "DeleteFirmwareButton");
         await Ui.Until(() => StandinPlatform.Alerts.Any(a => a.Title == Lang.DeniedTitle));
         Assert.True(File.Exists(Path.Combine(Firmware, "GrillEye_1.bin")));
 
         await Ui.Run(() => { picker.SelectedIndex = picker.Items.ToList().FindIndex(i => i.StartsWith("old.bin")); });
         StandinPlatform.AnswerNo = true;
-        await Click(window, "DeleteFirmwareButton");
+        await Ui.Click(window, "DeleteFirmwareButton");
         await Ui.Alerted(string.Format(Lang.ConfirmFileDeletionTemplate, "old.bin"));
         await Task.Delay(300);
         Assert.True(File.Exists(Path.Combine(Firmware, "old.bin")));
 
         StandinPlatform.AnswerNo = false;
-        await Click(window, "DeleteFirmwareButton");
+        await Ui.Click(window, "DeleteFirmwareButton");
         await Ui.Alerted(Lang.FileDeletedMessage);
         Assert.False(File.Exists(Path.Combine(Firmware, "old.bin")));
         Assert.Single(await Files(window));
@@ -176,7 +170,7 @@ public class ConnectingPageTests : IDisposable
         Assert.Equal(Lang.ScanningReconnectThermometerMessage, await Text(window, "ConnectionStatusLabel"));
         await Ui.Until(() => Ui.Find<Button>(window, "RetryScanButton").IsVisible, 40);
         Assert.Equal(Lang.Cp210xDeviceNotDetectedMessage, await Text(window, "ConnectionStatusLabel"));
-        await Click(window, "RetryScanButton");
+        await Ui.Click(window, "RetryScanButton");
         Assert.Equal(Lang.ScanningReconnectThermometerMessage, await Text(window, "ConnectionStatusLabel"));
         Assert.False(await Ui.Run(() => Ui.Find<Button>(window, "RetryScanButton").IsVisible));
     }

@@ -30,7 +30,7 @@ public class LegalPageTests
         await Ui.Until(() => Ui.Html(window).Contains("Privacy policy"));
         Assert.False(await Ui.Run(() => Ui.Find<Button>(window, "AcceptPrivacyButton").IsEnabled));
         await Ui.ScrolledToEnd(window);
-        await Ui.Run(() => Ui.Find<Button>(window, "AcceptPrivacyButton").SendClicked());
+        await Ui.Click(window, "AcceptPrivacyButton");
 
         await Ui.Until(() => Ui.Html(window).Contains("Licence agreement"));
         var eula = await Ui.Run(() => Ui.Find<Button>(window, "AcceptEULAButton"));
@@ -50,8 +50,8 @@ public class LegalPageTests
         Ui.Culture("en");
         await Ui.Until(() => Ui.Html(window).Contains(Lang.DownloadLegalError));
         await Ui.ScrolledToEnd(window);
-        await Ui.Run(() => Ui.Find<Button>(window, "AcceptPrivacyButton").SendClicked());
-        await Ui.Run(() => Ui.Find<Button>(window, "AcceptEULAButton").SendClicked());
+        await Ui.Click(window, "AcceptPrivacyButton");
+        await Ui.Click(window, "AcceptEULAButton");
         await Task.Delay(500);
         Assert.IsType<LegalPage>(await Ui.Run(() => Ui.Shown(window)));
         Assert.False(await Ui.Run(() => Ui.Find<Button>(window, "AcceptEULAButton").IsVisible));

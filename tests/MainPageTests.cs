@@ -38,7 +38,7 @@ public class MainPageTests
     public async Task ConfirmWithoutLanguageAsksForOneAndStays()
     {
         var window = await Ui.Start();
-        await Ui.Run(() => Ui.Find<Button>(window, "ConfirmButton").SendClicked());
+        await Ui.Click(window, "ConfirmButton");
         Ui.Culture("en");
         await Ui.Alerted(Lang.SelectLanguageFirstMessage);
         Assert.IsType<MainPage>(await Ui.Run(() => Ui.Shown(window)));
@@ -49,12 +49,7 @@ public class MainPageTests
     {
         var appData = Directory.CreateTempSubdirectory("velrelor").FullName;
         var window = await Ui.Start(appData);
-        await Ui.Run(() =>
-        {
-            var list = Ui.Find<CollectionView>(window, "LanguageCollectionView");
-            list.SelectedItem = ((LanguagePickerViewModel)list.BindingContext).Languages.Single(l => l.LanguageCode == "de");
-            Ui.Find<Button>(window, "ConfirmButton").SendClicked();
-        });
+        await Ui.Confirm(window, "de");
         await Ui.Until(() => Ui.Shown(window) is LegalPage);
         Assert.Equal("de", await Ui.Run(() => Preferences.Get("app_lang", "")));
 

@@ -1,4 +1,3 @@
-using System.Text.RegularExpressions;
 using VelreLor.Standin;
 using VelreLor.Views;
 
@@ -19,34 +18,27 @@ public class RegistrationPageTests : IDisposable
         return window;
     }
 
-    private static Task Click(Window window, string button) => Ui.Run(() => Ui.Find<Button>(window, button).SendClicked());
 
-    private static Task Type(Window window, string entry, string text) => Ui.Run(() => { Ui.Find<Entry>(window, entry).Text = text; });
 
     private async Task<Window> Send(string email)
     {
         var window = await Registration();
-        await Type(window, "NameOrCompany", "Anna");
-        await Type(window, "EmailAddress", email);
-        await Click(window, "SendActivationCode");
+        await Ui.Send(window, email);
         return window;
     }
-
-    private string MailedCode(string email) =>
-        Regex.Match(File.ReadAllText(Path.Combine(server.Outbox, email + ".txt")), @"\b\d{6}\b").Value;
 
     [Fact]
     public async Task IncompleteEntriesAreRefused()
     {
         var window = await Registration();
-        await Type(window, "EmailAddress", "anna@example.com");
-        await Click(window, "SendActivationCode");
+        await Ui.Type(window, "EmailAddress", "anna@example.com");
+        await Ui.Click(window, "SendActivationCode");
         await Ui.Alerted(Lang.EntryError);
-        await Type(window, "NameOrCompany", "Anna");
-        await Type(window, "EmailAddress", "anna@example");
-        await Click(window, "SendActivationCode");
+        await Ui.Type(window, "NameOrCompany", "Anna");
+        await Ui.Type(window, "EmailAddress", "anna@example");
+        await Ui.Click(window, "SendActivationCode");
         await Ui.Alerted(Lang.EmailError);
-        await Click(window, "VerifyCodeButton");
+        await Ui.Click(window, "VerifyCodeButton");
         await Ui.Alerted(Lang.CodeError);
         Assert.False(File.Exists(Path.Combine(server.Outbox, "anna@example.txt")));
     }
@@ -62,14 +54,14 @@ public class RegistrationPageTests : IDisposable
         Assert.False(await Ui.Run(() => Ui.Find<Button>(window, "SendActivationCode").IsEnabled));
         Assert.StartsWith(Lang.SendActivationCodeAgain + " ", await Ui.Run(() => Ui.Find<Button>(window, "SendActivationCode").Text));
 
-        var code = MailedCode("new@example.com");
-        await Type(window, "CodeEntry", code == "000000" ? "111111" : "000000");
-        await Click(window, "VerifyCodeButton");
+        var code = Ui.MailedCode(server, "new@example.com");
+        await Ui.Type(window, "CodeEntry", code == "000000" ? "111111" : "000000");
+        await Ui.Click(window, "VerifyCodeButton");
         await Ui.Alerted(Lang.CodeExpired);
         Assert.IsType<RegistrationPage>(await Ui.Run(() => Ui.Shown(window)));
 
-        await Type(window, "CodeEntry", code);
-        await Click(window, "VerifyCodeButton");
+        await Ui.Type(window, "CodeEntry", code);
+        await Ui.Click(window, "VerifyCodeButton");
         await Ui.Alerted(Lang.CodeCorrect);
         await Ui.Until(() => Ui.Shown(window) is ConnectingPage);
     }
@@ -79,13 +71,13 @@ public class RegistrationPageTests : IDisposable
     {
         await Send("again@example.com");
         await Ui.Alerted(Lang.SendSuccess);
-        var first = MailedCode("again@example.com");
+        var first = Ui.MailedCode(server, "again@example.com");
 
         var window = await Send("again@example.com");
         await Ui.Alerted(Lang.SendSuccessAgain);
-        var second = MailedCode("again@example.com");
-        await Type(window, "CodeEntry", second);
-        await Click(window, "VerifyCodeButton");
+        var second = Ui.MailedCode(server, "again@example.com");
+        await Ui.Type(window, "CodeEntry", second);
+        await Ui.Click(window, "VerifyCodeButton");
         await Ui.Alerted(Lang.CodeCorrect);
         Assert.True(first != second, "the same code was mailed twice");
 
@@ -99,9 +91,7 @@ public class RegistrationPageTests : IDisposable
     {
         var window = await Registration();
         server.Dispose();
-        await Type(window, "NameOrCompany", "Anna");
-        await Type(window, "EmailAddress", "down@example.com");
-        await Click(window, "SendActivationCode");
+        await Ui.Send(window, "down@example.com");
         await Ui.Until(() => StandinPlatform.Alerts.Any(a => a.Message.StartsWith(Lang.FailedConnect)));
     }
 }

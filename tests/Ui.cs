@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Text.RegularExpressions;
 using VelreLor.Standin;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -22,6 +23,22 @@ static class Ui
     public static Page Shown(Window window) => ((NavigationPage)window.Page!).CurrentPage;
 
     public static T Find<T>(Window window, string name) where T : Element => Shown(window).FindByName<T>(name);
+
+    public static Task Click(Window window, string button) => Run(() => Find<Button>(window, button).SendClicked());
+
+    public static Task Type(Window window, string entry, string text) => Run(() => { Find<Entry>(window, entry).Text = text; });
+
+    /// <summary>Fills in RegistrationPage and sends it.</summary>
+    public static async Task Send(Window window, string email)
+    {
+        await Type(window, "NameOrCompany", "Anna");
+        await Type(window, "EmailAddress", email);
+        await Click(window, "SendActivationCode");
+    }
+
+    /// <summary>The activation code that the stand-in server last mailed to the address.</summary>
+    public static string MailedCode(StandinServer server, string email) =>
+        Regex.Match(File.ReadAllText(Path.Combine(server.Outbox, email + ".txt")), @"\b\d{6}\b").Value;
 
     /// <summary>Waits, up to the given seconds, until the condition holds on the UI thread.</summary>
     public static async Task Until(Func<bool> condition, int seconds = 20)
@@ -53,11 +70,11 @@ static class Ui
     public static async Task ToRegistration(Window window)
     {
         await Confirm(window, "en");
-        foreach (var button in new[] { "AcceptPrivacyButton", "AcceptEULAButton" })
+        foreach (var (button, document) in new[] { ("AcceptPrivacyButton", "Privacy policy"), ("AcceptEULAButton", "Licence agreement") })
         {
-            await Until(() => Find<Button>(window, button).IsVisible && Html(window).Contains("scrolled:end"));
+            await Until(() => Html(window).Contains(document));
             await ScrolledToEnd(window);
-            await Run(() => Find<Button>(window, button).SendClicked());
+            await Click(window, button);
         }
         await Until(() => Shown(window) is Views.RegistrationPage);
     }
