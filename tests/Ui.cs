@@ -11,7 +11,7 @@ static class Ui
 {
     public static async Task<Window> Start(string? appData = null)
     {
-        while (StandinPlatform.Alerts.TryDequeue(out _)) { }
+        StandinPlatform.Alerts.Clear();
         StandinPlatform.AnswerNo = false;
         return await StandinPlatform.StartAsync(appData ?? Directory.CreateTempSubdirectory("velrelor").FullName);
     }

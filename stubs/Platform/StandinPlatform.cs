@@ -16,12 +16,12 @@ namespace VelreLor
     {
         static partial void ConfigurePlatform(MauiAppBuilder builder)
         {
-            var appData = VelreLor.Standin.StandinPlatform.AppDataDirectory;
-            builder.Services.AddSingleton<IPreferences>(new VelreLor.Standin.FilePreferences(Path.Combine(appData, "preferences.json")));
-            builder.Services.AddSingleton<ISecureStorage>(new VelreLor.Standin.MemorySecureStorage());
-            builder.Services.AddSingleton<IFileSystem>(new VelreLor.Standin.FolderFileSystem(appData));
+            var appData = Standin.StandinPlatform.AppDataDirectory;
+            builder.Services.AddSingleton<IPreferences>(new Standin.FilePreferences(Path.Combine(appData, "preferences.json")));
+            builder.Services.AddSingleton<ISecureStorage>(new Standin.MemorySecureStorage());
+            builder.Services.AddSingleton<IFileSystem>(new Standin.FolderFileSystem(appData));
             builder.Services.AddKeyedSingleton<Func<Page, AlertArguments, Task<bool>>>(
-                "Microsoft.Maui.Controls.DisplayAlert", (_, _) => VelreLor.Standin.StandinPlatform.Answer);
+                "Microsoft.Maui.Controls.DisplayAlert", (_, _) => Standin.StandinPlatform.Answer);
         }
     }
 }
@@ -45,7 +45,7 @@ namespace VelreLor.Standin
                 Directory.CreateDirectory(appDataDirectory);
                 var mauiApp = MauiProgram.CreateMauiApp();
                 var context = new MauiContext(mauiApp.Services);
-                var app = (IApplication)mauiApp.Services.GetRequiredService<IApplication>();
+                var app = mauiApp.Services.GetRequiredService<IApplication>();
                 var window = (Window)app.CreateWindow(null);
                 Attach(window, new WindowHandler(), context);
                 Attach(window.Page!, new PageHandler(), context);
