@@ -8,12 +8,11 @@ namespace VelreLor
     /// </summary>
     public class LanguageItem : INotifyPropertyChanged
     {
-        private string name;
+        private string name = "";
         private bool isSelected;
 
-        public LanguageItem(string name, string languageCode)
+        public LanguageItem(string languageCode)
         {
-            this.name = name;
             LanguageCode = languageCode;
         }
 

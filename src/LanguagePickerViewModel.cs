@@ -13,11 +13,16 @@ namespace VelreLor
 
         public event PropertyChangedEventHandler? PropertyChanged;
 
+        public LanguagePickerViewModel()
+        {
+            UpdateLanguages();
+        }
+
         public ObservableCollection<LanguageItem> Languages { get; } = new()
         {
-            new LanguageItem(Lang.LanguagePolish, "pl"),
-            new LanguageItem(Lang.LanguageEnglish, "en"),
-            new LanguageItem(Lang.LanguageGerman, "de")
+            new LanguageItem("pl"),
+            new LanguageItem("en"),
+            new LanguageItem("de")
         };
 
         public LanguageItem? SelectedLanguage

@@ -20,7 +20,7 @@ static class Ui
 
     public static Task Run(Action work) => StandinPlatform.Ui.InvokeAsync(() => { work(); return 0; });
 
-    public static Page Shown(Window window) => ((NavigationPage)window.Page!).CurrentPage;
+    public static Page Shown(Window window) => StandinPlatform.Shown(window);
 
     public static T Find<T>(Window window, string name) where T : Element => Shown(window).FindByName<T>(name);
 

@@ -29,7 +29,7 @@ namespace VelreLor.Standin
 
         private static bool Act(Window window, string[] words)
         {
-            var element = words.Length > 1 ? ((NavigationPage)window.Page!).CurrentPage.FindByName<Element>(words[1]) : null;
+            var element = words.Length > 1 ? StandinPlatform.Shown(window).FindByName<Element>(words[1]) : null;
             var index = words.Length > 2 && int.TryParse(words[2], out var number) ? number : -1;
             switch (words[0], element)
             {
@@ -49,7 +49,7 @@ namespace VelreLor.Standin
         /// <summary>The shown page's title and the texts of its visible elements, with their names.</summary>
         public static string Describe(Window window)
         {
-            var page = ((NavigationPage)window.Page!).CurrentPage;
+            var page = StandinPlatform.Shown(window);
             var lines = new List<string> { $"== {page.Title} ==" };
             foreach (var element in ((IVisualTreeElement)page).GetVisualTreeDescendants().OfType<VisualElement>().Where(e => e.IsVisible))
             {

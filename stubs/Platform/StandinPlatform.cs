@@ -53,6 +53,9 @@ namespace VelreLor.Standin
             });
         }
 
+        /// <summary>The page the window shows: the top of its navigation stack.</summary>
+        public static Page Shown(Window window) => ((NavigationPage)window.Page!).CurrentPage;
+
         internal static void Attach(IElement element, IElementHandler handler, IMauiContext context)
         {
             handler.SetMauiContext(context);
