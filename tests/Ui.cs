@@ -51,7 +51,12 @@ static class Ui
         }
     }
 
-    public static Task Alerted(string message) => Until(() => StandinPlatform.Alerts.Any(a => a.Message == message));
+    /// <summary>Waits for the alert; Lang's fallback "[name]" as the expected text means a key that the resx files lack.</summary>
+    public static Task Alerted(string message)
+    {
+        Assert.DoesNotMatch(@"^\[[^\]]*\]$", message);
+        return Until(() => StandinPlatform.Alerts.Any(a => a.Message == message));
+    }
 
     /// <summary>Picks the language on MainPage and confirms it.</summary>
     public static Task Confirm(Window window, string code) => Run(() =>

@@ -13,7 +13,7 @@ namespace VelreLor.Standin
         private static readonly string[] Hosts = { "legal.example", "app-backend.example", "firmware-api.example" };
         private readonly Process process;
 
-        /// <summary>Starts the server; its outbox and upload reports are kept in stateDirectory.</summary>
+        /// <summary>Starts the server; its accounts, outbox and upload reports are kept in stateDirectory.</summary>
         public StandinServer(string stateDirectory)
         {
             StateDirectory = stateDirectory;

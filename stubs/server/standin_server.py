@@ -5,7 +5,8 @@ Not the real services: one process on 127.0.0.1 that the app reaches as its HTTP
 each CONNECT itself, opens TLS with the stand-in's own certificate for the app's hosts, and serves:
 - legal.example: GET /legal/privacy.html and /legal/eula.html from the files in legal/;
 - app-backend.example: POST /api/check, /api/register, /api/verify/send, /api/verify, with accounts
-  kept in memory and each activation code mailed as a file into STATE/outbox/<address>.txt;
+  kept in STATE/accounts.json (read at the start, written on each change) and each activation code
+  mailed as a file into STATE/outbox/<address>.txt;
 - firmware-api.example: POST /api/upload, each report appended to STATE/uploads.jsonl.
 Any other path answers 404; an API call without a Bearer authorization answers 401.
 
@@ -24,14 +25,21 @@ import urllib.parse
 CERT, KEY, STATE = sys.argv[1:4]
 HERE = os.path.dirname(os.path.abspath(__file__))
 OUTBOX = os.path.join(STATE, "outbox")
+ACCOUNTS = os.path.join(STATE, "accounts.json")
 TLS = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
 TLS.load_cert_chain(CERT, KEY)
 accounts = {}  # address -> {"name", "lang", "verified", "code"}
 lock = threading.Lock()
 
 
+def save():
+    with open(ACCOUNTS, "w", encoding="utf-8") as stored:
+        json.dump(accounts, stored)
+
+
 def mail_code(email, account):
     account["code"] = f"{secrets.randbelow(1000000):06d}"
+    save()
     with open(os.path.join(OUTBOX, email + ".txt"), "w", encoding="utf-8") as mail:
         mail.write(f"To: {email}\nSubject: VelreLor activation code\n\n"
                    f"Hello {account['name']},\nyour activation code is {account['code']}\n")
@@ -99,6 +107,7 @@ def verify(data):
     if account is None or account.get("code") is None or data.get("code") != account["code"]:
         return 400, {"error": "wrong or expired code"}
     account["verified"], account["code"] = True, None
+    save()
     return 200, {"success": True}
 
 
@@ -144,6 +153,9 @@ class Server(socketserver.ThreadingTCPServer):
 
 if __name__ == "__main__":
     os.makedirs(OUTBOX, exist_ok=True)
+    if os.path.exists(ACCOUNTS):
+        with open(ACCOUNTS, encoding="utf-8") as stored:
+            accounts.update(json.load(stored))
     server = Server(("127.0.0.1", 0), Tunnel)
     print(server.server_address[1], flush=True)
     server.serve_forever()

@@ -271,7 +271,7 @@ namespace VelreLor.Resources.Strings {
         
         public static string enterComPortPrompt {
             get {
-                return _resourceManager.GetString("enterComPortPrompt ", global::System.Globalization.CultureInfo.CurrentUICulture) ?? "[enterComPortPrompt ]";
+                return _resourceManager.GetString("enterComPortPrompt", global::System.Globalization.CultureInfo.CurrentUICulture) ?? "[enterComPortPrompt]";
             }
         }
         
