@@ -29,7 +29,9 @@ public sealed class RemoteFirmwareService
         try
         {
             using var client = UpdateCatalog.CreateClient();
-            const string token = UpdateCatalog.PublishToken;
+            // The signed-in session's own token, read from secure storage at run time; no
+            // credential is built into the app.
+            var token = await AppSessionStore.GetAsync();
             using var manifestRequest = Authorized(HttpMethod.Get, UpdateCatalog.FirmwareManifestUrl, token);
             using var response = await client.SendAsync(manifestRequest, cancellationToken);
             if (!response.IsSuccessStatusCode)
@@ -42,11 +44,6 @@ public sealed class RemoteFirmwareService
                 return RemoteFirmwareResult.Failure("firmware_current");
             var directory = Path.Combine(_remoteDirectory, release.Id);
             Directory.CreateDirectory(directory);
-            // Every other saved release directory is deleted before the new file is fetched, so at
-            // most one remote release stays on disk. If a later step fails, no earlier release
-            // remains to fall back on.
-            foreach (var staleDirectory in Directory.EnumerateDirectories(_remoteDirectory).Where(value => !Path.GetFullPath(value).Equals(Path.GetFullPath(directory), StringComparison.Ordinal)))
-                Directory.Delete(staleDirectory, true);
             var firmwarePath = Path.Combine(directory, "firmware.bin");
             using var firmwareRequest = Authorized(HttpMethod.Get, UpdateCatalog.FirmwareFileUrl(release.Id), token);
             // ResponseHeadersRead streams the body instead of buffering it, so an oversized
@@ -65,6 +62,11 @@ public sealed class RemoteFirmwareService
             // release.json is written only after the hash matches. LoadAsync needs both files, so
             // a failed download never loads.
             await File.WriteAllTextAsync(Path.Combine(directory, "release.json"), JsonSerializer.Serialize(release, new JsonSerializerOptions { WriteIndented = true }), cancellationToken);
+            // Every other saved release directory is deleted only once the new release is verified
+            // and saved, so at most one remote release stays on disk, and a failed download keeps
+            // the earlier one to fall back on.
+            foreach (var staleDirectory in Directory.EnumerateDirectories(_remoteDirectory).Where(value => !Path.GetFullPath(value).Equals(Path.GetFullPath(directory), StringComparison.Ordinal)))
+                Directory.Delete(staleDirectory, true);
             return await LoadAsync(directory, _factoryDirectory, cancellationToken);
         }
         catch (Exception ex)
