@@ -45,7 +45,7 @@ public class ConnectingPageTests : IDisposable
     {
         await Ui.Type(window, "PortNameEntry", port);
         await Ui.Click(window, "CheckConnectionButton");
-        await Ui.Until(() => !Ui.Find<ActivityIndicator>(window, "SpinnerCheck").IsVisible && Ui.Find<Label>(window, "ChipInfoLabel").Text == Lang.ChipInfoCheckLabel);
+        await Ui.Until(() => !Ui.Find<ActivityIndicator>(window, "SpinnerCheck").IsVisible);
     }
 
     private static void Write(string name, byte[] data)
@@ -67,6 +67,7 @@ public class ConnectingPageTests : IDisposable
         }
 
         await Check(window, "COM9");
+        Assert.Equal(Lang.ChipInfoLabel, await Text(window, "ChipInfoLabel"));
         Assert.False(await Enabled(window, "DownloadButton"));
         Assert.False(await Enabled(window, "UploadButton"));
 
@@ -74,8 +75,14 @@ public class ConnectingPageTests : IDisposable
         Assert.Equal(string.Format(Lang.baudrateCheckLabel, 460800), await Text(window, "BaudrateLabel"));
         Assert.Equal(string.Format(Lang.flashSizeCheckLabel, 4), await Text(window, "FlashSizeLabel"));
         Assert.Equal(string.Format(Lang.MacCheckLabel, "24:0a:c4:12:34:56"), await Text(window, "MacLabel"));
+        Assert.Equal(Lang.ChipInfoCheckLabel, await Text(window, "ChipInfoLabel"));
         Assert.Equal(Lang.deviceDetectedLabel, await Text(window, "ConnectionStatusLabel"));
         Assert.True(await Enabled(window, "DownloadButton") && await Enabled(window, "UploadButton"));
+
+        // A port that does not answer after one that did keeps nothing of that check.
+        await Check(window, "COM9");
+        Assert.False(await Enabled(window, "DownloadButton") || await Enabled(window, "UploadButton"));
+        Assert.False(await Ui.Run(() => Ui.Find<Label>(window, "CheckConnectionLabel").IsVisible));
     }
 
     [Fact]

@@ -30,10 +30,16 @@ public class LegalPageTests
         await Ui.Until(() => Ui.Html(window).Contains("Privacy policy"));
         Assert.False(await Ui.Run(() => Ui.Find<Button>(window, "AcceptPrivacyButton").IsEnabled));
         await Ui.ScrolledToEnd(window);
-        await Ui.Click(window, "AcceptPrivacyButton");
+        var eula = await Ui.Run(() => Ui.Find<Button>(window, "AcceptEULAButton"));
+        // While the licence downloads, the privacy policy's end, still shown, unlocks nothing.
+        await Ui.Run(() =>
+        {
+            Ui.Find<Button>(window, "AcceptPrivacyButton").SendClicked();
+            Ui.Scrolled(window);
+            eula.SendClicked();
+        });
 
         await Ui.Until(() => Ui.Html(window).Contains("Licence agreement"));
-        var eula = await Ui.Run(() => Ui.Find<Button>(window, "AcceptEULAButton"));
         Assert.True(await Ui.Run(() => eula.IsVisible && !eula.IsEnabled));
         await Ui.ScrolledToEnd(window);
         Assert.True(await Ui.Run(() => eula.IsEnabled));

@@ -67,9 +67,12 @@ static class Ui
     });
 
     /// <summary>Tells LegalPage's WebView that its document was read to the end.</summary>
-    public static Task ScrolledToEnd(Window window) => Run(() =>
+    public static Task ScrolledToEnd(Window window) => Run(() => Scrolled(window));
+
+    /// <summary>ScrolledToEnd, on the UI thread.</summary>
+    public static void Scrolled(Window window) =>
         ((IWebViewController)Find<WebView>(window, "LegalWebView")).SendNavigating(
-            new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "scrolled:end")));
+            new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "scrolled:end"));
 
     /// <summary>From MainPage through both legal documents to RegistrationPage.</summary>
     public static async Task ToRegistration(Window window)

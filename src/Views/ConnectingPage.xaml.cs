@@ -119,6 +119,9 @@ public partial class ConnectingPage : ContentPage
         try
         {
             SelectedPortName = PortNameEntry.Text.Trim();
+            // Each check starts with no answering baud rate and the buttons locked, so nothing of
+            // an earlier check stands for this port.
+            SelectedBaudRate = 0; DownloadButton.IsEnabled = false; UploadButton.IsEnabled = false; CheckConnectionLabel.IsVisible = false;
             
             // Stops the automatic port scan so that it cannot overwrite the entry or the status
             // while probing runs.
@@ -184,6 +187,9 @@ public partial class ConnectingPage : ContentPage
                     break;
                 }
             }
+
+            // With no baud rate answering there is no chip to read a MAC or report from.
+            if (SelectedBaudRate == 0) { SpinnerCheck.IsRunning = false; SpinnerCheck.IsVisible = false; return; }
 
             var psiMac = new ProcessStartInfo
             {
@@ -772,9 +778,9 @@ public partial class ConnectingPage : ContentPage
         string firmwareFolderPath = Path.Combine(AppContext.BaseDirectory, "Resources", "Firmware");
         string fullPath = Path.Combine(firmwareFolderPath, SelectedFirmwareFile);
 
-        // Product images are protected from deletion. This match is case-sensitive, unlike the
-        // case-insensitive match used when listing.
-        if (SelectedFirmwareFile.Contains("VelreLor") || SelectedFirmwareFile.Contains("GrillEye"))
+        // Product images are protected from deletion, matched without regard to case as when
+        // listing.
+        if (SelectedFirmwareFile.Contains("VelreLor", StringComparison.OrdinalIgnoreCase) || SelectedFirmwareFile.Contains("GrillEye", StringComparison.OrdinalIgnoreCase))
         {
             await DisplayAlert(Lang.DeniedTitle, Lang.CannotDeleteSystemFileMessage, Lang.OK);
             return;

@@ -134,6 +134,8 @@ public partial class LegalPage : ContentPage
     }
     private async void LoadLegalText()
     {
+        // Locked again while each document downloads, so the document still shown unlocks nothing.
+        downloadError = true;
         try
         {
            string css;
@@ -152,7 +154,7 @@ public partial class LegalPage : ContentPage
             // The scroll script signals the end of a document by navigating to "scrolled:end";
             // cancelling that navigation keeps the page shown. Which button unlocks depends on
             // AcceptPrivacyCheck at the time the event fires, so after the privacy step the same
-            // signal enables the licence button.
+            // signal enables the licence button, once the licence has loaded.
             LegalWebView.Navigating += (s, e) =>
             {
                 if (e.Url == "scrolled:end")
@@ -161,7 +163,7 @@ public partial class LegalPage : ContentPage
                     {
                         AcceptPrivacyButton.IsEnabled = true;
                     }
-                    else
+                    else if (downloadError == false)
                     {
                         AcceptEULAButton.IsEnabled = true;
                     }
@@ -170,7 +172,7 @@ public partial class LegalPage : ContentPage
                 }
             };
             // Set only after the download and the WebView source both succeed; the accept buttons
-            // check this flag before moving on.
+            // and the licence's unlock check this flag before moving on.
             downloadError = false;
         }
         catch

@@ -131,6 +131,7 @@ namespace VelreLor.Views
                     _secondsRemaining = 30;
                     SendActivationCode.Text = $"{Lang.SendActivationCodeAgain} {_secondsRemaining}s";
 
+                    _countdownTimer?.Dispose();
                     _countdownTimer = new Timer(1000);
                     _countdownTimer.Elapsed += CountdownTimerElapsed;
                     _countdownTimer.Start();
