@@ -97,6 +97,13 @@ public class ConnectingPageTests : IDisposable
         await Ui.Alerted(Lang.enterComPortPrompt);
         Assert.False(Directory.Exists(Firmware));
 
+        // A backup that esptool fails, here on a port with no device, is reported as failed.
+        await Check(window, "COM9");
+        await Ui.Run(() => { Ui.Find<Button>(window, "DownloadButton").IsEnabled = true; });
+        await Ui.Click(window, "DownloadButton");
+        await Ui.Alerted(Lang.firmwareDownloadErrorMessage);
+        Assert.Empty(Directory.GetFiles(Firmware));
+
         await Check(window, "COM5");
         await Ui.Click(window, "DownloadButton");
         await Ui.Until(() => StandinPlatform.Alerts.Any(a => a.Title == Lang.Success));
